@@ -221,9 +221,6 @@ namespace Synero.PrepareProject.Model
             {
                 foreach (var rename in Renames)
                 {
-                    // Check already applied the terms to Destination, so this applies them a
-                    // second time; a Replace that contains its own Find grows again.
-                    rename.Destination = ReplaceText(rename.Destination);
                     Console.Write("{0}. {1} to {2}... ", ++filesCount, rename.Source,rename.Destination);
 
                     var sourceType = Rename.GetElementType(rename.Source);

@@ -200,7 +200,10 @@ namespace Synero.PrepareProject.Model
             }
             // Renames run after replacing so the Files paths still point at their original
             // locations.
-            processRenames();
+            if (!processRenames())
+            {
+                return false;
+            }
 
             Console.WriteLine("===== Done! ");
             return true;
@@ -208,11 +211,10 @@ namespace Synero.PrepareProject.Model
 
         private bool processRenames()
         {
-            // An empty list returns false, though Process ignores this result and still reports
-            // Done.
+            // An empty list has nothing to move, so it succeeds.
             if (Renames == null || Renames.Count == 0)
             {
-                return false;
+                return true;
             }
 
             var filesCount = 0;
@@ -224,8 +226,7 @@ namespace Synero.PrepareProject.Model
                     Console.Write("{0}. {1} to {2}... ", ++filesCount, rename.Source,rename.Destination);
 
                     var sourceType = Rename.GetElementType(rename.Source);
-                    // A source that vanished since Check gives null, matches no case, and still
-                    // prints Ok.
+                    // A source that vanished since Check gives null and fails the run.
                     switch (sourceType)
                     {
                         case "d":
@@ -238,6 +239,9 @@ namespace Synero.PrepareProject.Model
                             var sourceFile = new FileInfo(rename.Source);
                             sourceFile.MoveTo(Path.Combine(sourceFile.Directory.FullName, rename.Destination));
                             break;
+                        default:
+                            Console.WriteLine("Failed! Check {0}", rename.Source);
+                            return false;
                     }
                     Console.WriteLine("Ok!");
                 }

@@ -217,13 +217,13 @@ namespace Synero.PrepareProject.Model
                 return true;
             }
 
-            var filesCount = 0;
+            var renamesCount = 0;
             Console.WriteLine("===== Moving ");
             try
             {
                 foreach (var rename in Renames)
                 {
-                    Console.Write("{0}. {1} to {2}... ", ++filesCount, rename.Source,rename.Destination);
+                    Console.Write("{0}. {1} to {2}... ", ++renamesCount, rename.Source,rename.Destination);
 
                     var sourceType = Rename.GetElementType(rename.Source);
                     // A source that vanished since Check gives null and fails the run.

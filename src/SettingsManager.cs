@@ -75,7 +75,7 @@ namespace Synero.PrepareProject
             // After a failed load Settings stays null, not the previous value.
             Settings = null;
             Settings = LoadSettings(filename);
-            return Settings != null ? true : false;
+            return Settings != null;
         }
     }
 }

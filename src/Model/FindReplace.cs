@@ -15,7 +15,7 @@ namespace Synero.PrepareProject.Model
         /// <summary>
         /// Counts overlapping matches: "aa" in "aaa" gives 2, while string.Replace substitutes only
         /// 1, so the count can exceed the replacements made. An empty needle matches at every index
-        /// plus the end.
+        /// and the end, then throws when the position passes the end.
         /// </summary>
         public static int CountOccurences(string needle, string haystack)
         {
